@@ -426,11 +426,13 @@ public class PaintGrid : MonoBehaviour
     	strAddMultimplicationBefore(ref edit, 'c');
     	strAddMultimplicationBefore(ref edit, 't');
     	strAddMultimplicationBefore(ref edit, 'q');
+    	strAddMultimplicationBefore(ref edit, 'k');
     	strAddMultimplicationBefore(ref edit, '(');
     	edit = edit.Replace("s", "1s");
     	edit = edit.Replace("c", "1c");
     	edit = edit.Replace("t", "1t");	
     	edit = edit.Replace("q", "1q");	
+    	edit = edit.Replace("k", "1k");	
     	// Inserts '*' between a number and a variable. E.g. "2x" becomes "2*x".
     	for (int i = 1; i < edit.Length; i++)
         {
@@ -523,14 +525,15 @@ public class PaintGrid : MonoBehaviour
 	    	edit = edit.Replace("x", "(0" + x.ToString("F") + ")");
 		}else
 		{
-	    	edit = edit.Replace("x", x.ToString("F"));
+	    	// Abs turns -0, which .NET prints as "-0.00", into 0.
+	    	edit = edit.Replace("x", Mathf.Abs(x).ToString("F"));
 		}
 		if(y<0)
 		{
 	    	edit = edit.Replace("y", "(0" + y.ToString("F") + ")");
 		}else
 		{
-	    	edit = edit.Replace("y", y.ToString("F"));
+	    	edit = edit.Replace("y", Mathf.Abs(y).ToString("F"));
 		}
     	if (edit.Contains("/0"))
         {
