@@ -66,7 +66,7 @@ public static class Scene
         panelPos.animatorSettings = settings.AddComponent<Animator>();
         ToggleDetailed detailed = Obj("Detailed", settings).AddComponent<ToggleDetailed>();
         detailed.gameObject.AddComponent<Toggle>();
-        SliderMinMax x = Pair(settings, "X"), y = Pair(settings, "Y");
+        SliderMinMax x = Pair(settings, "X", ui), y = Pair(settings, "Y", ui);
         GameObject universal = Obj("Universal", settings);
         Slider all = Slider(universal, 1, 50, 10);
         SliderUniversal bounds = universal.AddComponent<SliderUniversal>();
@@ -217,13 +217,16 @@ public static class Scene
         return slider;
     }
 
-    static SliderMinMax Pair(GameObject parent, string name)
+    // A bound's field recalculates the step whenever its text changes.
+    static SliderMinMax Pair(GameObject parent, string name, UIController ui)
     {
         SliderMinMax pair = Obj(name, parent).AddComponent<SliderMinMax>();
         Slider(Obj("SliderMin", pair.gameObject), -50, 50, -10);
         Slider(Obj("SliderMax", pair.gameObject), -50, 50, 10);
         pair._inputMin = Field(pair.gameObject, "Min", "-10");
         pair._inputMax = Field(pair.gameObject, "Max", "10");
+        pair._inputMin.onValueChanged.AddPersistentListener(ui, "RecalculateStep");
+        pair._inputMax.onValueChanged.AddPersistentListener(ui, "RecalculateStep");
         return pair;
     }
 

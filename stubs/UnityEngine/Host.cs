@@ -16,7 +16,7 @@ namespace UnityEngine
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<(MonoBehaviour owner, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
         internal static List<Object> destroyQueue = new List<Object>();
-        internal static bool loading;
+        internal static bool loading, inFrame;
         public static bool quit;
         public static int frameCount;
 
@@ -70,6 +70,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            inFrame = true;
             foreach (MonoBehaviour b in Behaviours())
                 if (b.live && !b.started)
                 {
@@ -88,6 +89,7 @@ namespace UnityEngine
             Input.down = false;
             frameCount++;
             Time.time += Time.deltaTime;
+            inFrame = false;
         }
 
         public static void Run(float seconds)
@@ -118,7 +120,8 @@ namespace UnityEngine
             }
             WaitForSeconds wait = c.routine.Current as WaitForSeconds;
             c.wakeAt = wait == null ? 0 : Time.time + wait.seconds;
-            c.frame = frameCount;
+            // One started by the host's input between frames counts as started in the last frame.
+            c.frame = inFrame ? frameCount : frameCount - 1;
             return !c.done;
         }
 
