@@ -195,10 +195,10 @@ public class JobTests : SceneTest
     public void DragRotatesAtSavedSpeed()
     {
         Start();
-        Do("slide Canvas/Settings/ScrollSpeed 1");
+        Do("slide Canvas/Settings/ScrollSpeed 1.5");
         Start();
         Do("drag 10 20");
-        Assert.Equal(new Vector3(20, -10, 0), Find("Plot").transform.localEulerAngles);
+        Assert.Equal(new Vector3(30, -15, 0), Find("Plot").transform.localEulerAngles);
         Do("type Canvas/Formulas/#1/Formula x", "wait 1");
         Assert.Equal(Vector3.zero, Find("Plot").transform.localEulerAngles);
     }

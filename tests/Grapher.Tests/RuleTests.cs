@@ -18,7 +18,7 @@ public class RuleTests : SceneTest
     [InlineData("(1+2)*3", 9)]
     [InlineData("1s(2)^2", 0.826822)]
     [InlineData("2^1q(4)", 4)]
-    [InlineData("1s1c(0)", 0.841471)]
+    [InlineData("1s1c(1)", 0.514395)]
     [InlineData("3a(0-2)+1t(0)", 6)]
     [InlineData("2k(3)", 18)]
     [InlineData("(8)l2", 3)]
