@@ -56,7 +56,7 @@ public static class Program
                 if (w[1] == "escape") Host.PressKey(KeyCode.Escape);
                 break;
             case "drag":
-                Vector3 start = Input.mousePosition, delta = new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), numbers[0], 0);
+                Vector3 start = Input.mousePosition, delta = new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture), 0);
                 for (int i = 0; i <= 5; i++)
                 {
                     Host.SetMouse(start + delta * (i / 5f), true);
