@@ -132,6 +132,7 @@ public static class Scene
         ui.pointClickUI = Obj("PointInfo", canvas, false);
         ui.pointClickCoordText = Label(ui.pointClickUI, "Coord", "");
         ui.pointClickCoordValue = Label(ui.pointClickUI, "Value", "");
+        Button(ui.pointClickUI, "Close", ui, "SetPointText");
 
         // Prompts.
         GameObject warning = Obj("Warning", canvas, false, "UiColoredBack");

@@ -272,10 +272,10 @@ public class PaintGrid : MonoBehaviour
         }
 
 		try{
-			// A parse or evaluation failure leaves the plot hidden and starts no drawing.
+			// A parse or evaluation failure starts no drawing; the next edit or settings change
+			// plots again.
 			Funk();
 		}catch{
-			_fi.isShowPlot = false;
 			return;
 		}
 

@@ -59,8 +59,10 @@ public class JobTests : SceneTest
         Assert.Empty(Points(Panel()));
         Do("type Canvas/Formulas/#1/Formula x+", "wait 10");
         Assert.Empty(Points(Panel()));
-        Assert.False(Item().isShowPlot);
         Assert.False(Shown("Canvas/Loading"));
+        Do("type Canvas/Formulas/#1/Formula x+y", "wait 10");
+        Assert.All(Points(Panel()), p => Assert.Equal(p.x + p.y, p.z, 3));
+        Assert.NotEmpty(Points(Panel()));
     }
 
     [Fact]
@@ -187,6 +189,9 @@ public class JobTests : SceneTest
         Assert.True(Shown("Canvas/PointInfo"));
         Assert.Equal("2, 3", Get<Text>("Canvas/PointInfo/Coord").text);
         Assert.Equal("6", Get<Text>("Canvas/PointInfo/Value").text);
+        Do("tap Canvas/PointInfo/Close");
+        Assert.False(Shown("Canvas/PointInfo"));
+        Do(FormattableString.Invariant($"tap Plot/Lines/{Panel()}_lines/#0 {world.x} {world.y} {world.z}"));
         Do("type Canvas/Formulas/#1/Formula x", "wait 1");
         Assert.False(Shown("Canvas/PointInfo"));
     }
