@@ -379,7 +379,7 @@ public class PaintGrid : MonoBehaviour
     	}
 		// Functions become single letters with a leading 1 as left operand. E.g. "2sin(x)" goes to
 		// "2s(x)", then "2*s(x)", then "2*1s(x)".
-		edit = edit.Replace("abs", "1a");
+		edit = edit.Replace("abs", "a");
 		edit = edit.Replace("sin", "s");
     	edit = edit.Replace("cos", "c");
     	edit = edit.Replace("tan", "t");
@@ -395,6 +395,8 @@ public class PaintGrid : MonoBehaviour
 			string beg = edit.Substring(0, edit.LastIndexOf("l"));
 	    	string end = edit.Substring(edit.LastIndexOf("l") + 1, edit.Length - edit.LastIndexOf("l") - 1);
 	    	string conditionString = end.Substring(0, end.IndexOf(')'));
+	    	// A log without a base is malformed.
+	    	if (!conditionString.Contains(",")) return null;
 	    	end = end.Substring(end.IndexOf(')') + 1);
 	    	string conditionBefore = conditionString.Substring(0, conditionString.LastIndexOf(','));
 	    	string conditionAfter = conditionString.Substring(conditionString.LastIndexOf(',') + 1, conditionString.Length - conditionString.LastIndexOf(',') - 1);
@@ -427,12 +429,14 @@ public class PaintGrid : MonoBehaviour
     	strAddMultimplicationBefore(ref edit, 't');
     	strAddMultimplicationBefore(ref edit, 'q');
     	strAddMultimplicationBefore(ref edit, 'k');
+    	strAddMultimplicationBefore(ref edit, 'a');
     	strAddMultimplicationBefore(ref edit, '(');
     	edit = edit.Replace("s", "1s");
     	edit = edit.Replace("c", "1c");
     	edit = edit.Replace("t", "1t");	
     	edit = edit.Replace("q", "1q");	
     	edit = edit.Replace("k", "1k");	
+    	edit = edit.Replace("a", "1a");
     	// Inserts '*' between a number and a variable. E.g. "2x" becomes "2*x".
     	for (int i = 1; i < edit.Length; i++)
         {
@@ -471,10 +475,12 @@ public class PaintGrid : MonoBehaviour
 
     void Funk()
     {
-        // Both extremes start from one shared sample, so min <= max. The line coroutines widen
-        // them.
-        maxZ = CalcPoint((xMax + xMin) * -0.5f, (yMax + yMin) * -0.5f);
-        minZ = CalcPoint((xMax + xMin) * -0.5f, (yMax + yMin) * -0.5f);
+        // Both extremes start from one shared sample at the centre of the bounds, so min <= max.
+        // The line coroutines widen them. An undefined centre starts them from the opposite
+        // limits, which the samples replace.
+        maxZ = CalcPoint((xMax + xMin) * 0.5f, (yMax + yMin) * 0.5f);
+        minZ = CalcPoint((xMax + xMin) * 0.5f, (yMax + yMin) * 0.5f);
+        if (float.IsNaN(maxZ)) { maxZ = float.MinValue; minZ = float.MaxValue; }
         pointZ = CalcPoint( 0 , 0);
 
     	RecalcOffset();
@@ -535,7 +541,9 @@ public class PaintGrid : MonoBehaviour
 		{
 	    	edit = edit.Replace("y", Mathf.Abs(y).ToString("F"));
 		}
-    	if (edit.Contains("/0"))
+    	// Only a divisor that is exactly zero, such as "/0.00" or "/0)", gives NaN; "/0.50" is
+    	// evaluated.
+    	if (System.Text.RegularExpressions.Regex.IsMatch(edit, @"/0(\.0*)?(?![\d.])"))
         {
             return float.NaN;
         }
@@ -826,7 +834,7 @@ public class PaintGrid : MonoBehaviour
 
     void SetScale()
     {
-    	float _w = Mathf.Max(Mathf.Abs((xMax - xMin) * 0.5f),Mathf.Abs((xMax - xMin) * 0.5f)) * 2;
+    	float _w = Mathf.Max(Mathf.Abs((xMax - xMin) * 0.5f),Mathf.Abs((yMax - yMin) * 0.5f)) * 2;
 		if(pointsObjList!=null)
 		{
     		for (int i = 0; i < pointsObjList.Length; i++) 

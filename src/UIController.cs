@@ -442,7 +442,7 @@ public class UIController : MonoBehaviour
         bool[] hierarchyObjs = new bool[hiddenColoredObjs.Length];
         for (int i = 0; i < hiddenColoredObjs.Length; i++)
         {
-            hierarchyObjs[i] = hiddenColoredObjs[i].gameObject.activeInHierarchy;
+            hierarchyObjs[i] = hiddenColoredObjs[i].gameObject.activeSelf;
             hiddenColoredObjs[i].SetActive(true);
         }
 

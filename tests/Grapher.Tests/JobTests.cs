@@ -63,6 +63,14 @@ public class JobTests : SceneTest
         Do("type Canvas/Formulas/#1/Formula x+y", "wait 10");
         Assert.All(Points(Panel()), p => Assert.Equal(p.x + p.y, p.z, 3));
         Assert.NotEmpty(Points(Panel()));
+
+        Do("type Canvas/Formulas/#1/Formula 5+1/x", "wait 10");
+        Assert.Equal(5, UIController.instance.offset.y, 3);
+        Do("type Canvas/Formulas/#1/Formula log(x)", "wait 10");
+        Assert.Empty(Points(Panel()));
+        Start();
+        Do("type Canvas/Formulas/#1/Formula x", "wait 10", "tap Canvas/SettingsButton", "type Canvas/Settings/X/Min 2", "tap Canvas/SettingsButton", "wait 10");
+        Assert.Equal(6, UIController.instance.offset.y, 3);
     }
 
     [Fact]
@@ -177,6 +185,10 @@ public class JobTests : SceneTest
         Assert.Equal(new Color(0, 0, 0), Get<TextMesh>("Plot/Lines/Point/Label").color);
         Start();
         Assert.Equal(new Color(1, 1, 1), Get<Camera>("Camera").backgroundColor);
+        Find("Canvas").SetActive(false);
+        UIController.instance.SetColors(new Color(0, 0, 0));
+        Find("Canvas").SetActive(true);
+        Assert.True(Shown("Canvas/Warning"));
     }
 
     [Fact]

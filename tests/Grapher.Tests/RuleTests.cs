@@ -51,6 +51,8 @@ public class RuleTests : SceneTest
     [InlineData("lg(x)", 100, 0, 2)]
     [InlineData("sqr(x)-abs(y)", 3, -2, 7)]
     [InlineData("x/y", 1, 0, float.NaN)]
+    [InlineData("x/y", 1, 0.5, 2)]
+    [InlineData("2abs(x)", -3, 0, 6)]
     public void ReadInputRewritesTheFormulaForCalcPoint(string formula, float x, float y, float expected)
     {
         Start(0.1f);
