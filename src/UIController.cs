@@ -556,7 +556,7 @@ public class UIController : MonoBehaviour
 
     public void OnAnimation()
     {
-        StartCoroutine(WaitAnimation(0.5f));
+        StartCoroutine(WaitAnimation(ANIMATION_TIME));
     }
 
     public void OnAnimation(float time)
