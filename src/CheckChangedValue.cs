@@ -11,7 +11,7 @@ public class CheckChangedValue : MonoBehaviour {
 
     void Start()
     {
-        painter = (PaintGrid)FindObjectOfType(typeof(PaintGrid));
+        painter = FindObjectOfType<PaintGrid>();
         InputField input = GetComponent<InputField>();
         if (input != null && painter != null)
         {

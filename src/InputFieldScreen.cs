@@ -214,7 +214,7 @@ public class InputFieldScreen : MonoBehaviour
             _textPrefab.gameObject.SetActive(false);
         }
 
-        var tx = Instantiate<Text>(_textPrefab, _parentText.transform);
+        var tx = Instantiate(_textPrefab, _parentText.transform);
         tx.gameObject.SetActive(true);
         tx.transform.localScale = Vector3.one;
         var trigger = tx.gameObject.AddComponent<EventTrigger>(); //событие, когда нажали на символ - перемещаем каретку

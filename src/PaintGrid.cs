@@ -308,7 +308,7 @@ public class PaintGrid : MonoBehaviour
 		for (int i = 0; i < val.Length; i++) {
 			int y = i / pts;
 			int x = i % pts;
-			calc = CalcPoint(xMin + (float)x * stpx, yMin + (float)y * stpy);
+			calc = CalcPoint(xMin + x * stpx, yMin + y * stpy);
 			if(float.IsNaN(calc))calc = 0;
 			val[i] = Mathf.Clamp(calc, -MAX_VALUE, MAX_VALUE);
 			if(i%(pts*4)==0)yield return null;

@@ -365,7 +365,7 @@ public class UIController : MonoBehaviour
         panel.transform.SetSiblingIndex(1);
         panel.name = name;
         // The clone is activated explicitly because SetColors leaves the prefab inactive.
-        panel.gameObject.SetActive(true);
+        panel.SetActive(true);
     }
 
     /// <summary>
@@ -442,7 +442,7 @@ public class UIController : MonoBehaviour
         bool[] hierarchyObjs = new bool[hiddenColoredObjs.Length];
         for (int i = 0; i < hiddenColoredObjs.Length; i++)
         {
-            hierarchyObjs[i] = hiddenColoredObjs[i].gameObject.activeSelf;
+            hierarchyObjs[i] = hiddenColoredObjs[i].activeSelf;
             hiddenColoredObjs[i].SetActive(true);
         }
 
@@ -616,7 +616,7 @@ public class UIController : MonoBehaviour
         {
             if (DateTime.Compare(time, DateTime.Now) < 0)
             {
-                _panelRateUs.gameObject.SetActive(true);
+                _panelRateUs.SetActive(true);
             }
         }
     }
@@ -631,18 +631,18 @@ public class UIController : MonoBehaviour
         {
             Application.OpenURL(URI_RATE);
             PlayerPrefs.SetString(RATETIME_KEY, DateTime.MaxValue.ToString());
-            _panelRateUs.gameObject.SetActive(false);
+            _panelRateUs.SetActive(false);
             _panelWarning.ShowInfo("Thanks!", "Thank your for feedback!");
         }
         else if (rate >= 0 && rate < 4)
         {
             _panelWarning.ShowInfo("Thanks!", "Thank your for feedback! In next update application will be better.");
-            _panelRateUs.gameObject.SetActive(false);
+            _panelRateUs.SetActive(false);
             PlayerPrefs.SetString(RATETIME_KEY, DateTime.MaxValue.ToString());
         }
         else
         {
-            _panelRateUs.gameObject.SetActive(false);
+            _panelRateUs.SetActive(false);
             PlayerPrefs.SetString(RATETIME_KEY, DateTime.Now.AddDays(1).ToString());
         }
     }
