@@ -555,9 +555,8 @@ public class PaintGrid : MonoBehaviour
         {
             return float.NaN;
         }
-        float result = z;
-        resultsCache.Add(x + "_" + y, result);
-        return result;
+        resultsCache.Add(x + "_" + y, z);
+        return z;
     }
 
 	float pointValue;

@@ -210,8 +210,7 @@ public class UIController : MonoBehaviour
 
     private void SaveFormulas(Dictionary<string, FormulaItem> frmls)
     {
-        string writePath = JsonConvert.SerializeObject(formulas);
-        File.WriteAllText(Application.persistentDataPath + "/" + SAVEFILE, writePath);
+        File.WriteAllText(Application.persistentDataPath + "/" + SAVEFILE, JsonConvert.SerializeObject(formulas));
     }
 
     /// <summary>
@@ -450,13 +449,11 @@ public class UIController : MonoBehaviour
         PlayerPrefs.SetString("color", back.r.ToString(CultureInfo.InvariantCulture) + "," + back.g.ToString(CultureInfo.InvariantCulture) + "," + back.b.ToString(CultureInfo.InvariantCulture));
         PlayerPrefs.Save();
 
-        Color MyColor = back;
-
         // Foreground is black on light backgrounds and white on dark ones. Background
         // (0.2,0.2,0.2) averages 0.2, so it gets white.
         float v = (back.r + back.g + back.b) / 3 > 0.35f ? 0 : 1;
 
-        MyColor = new Color(v, v, v, 1);
+        Color MyColor = new Color(v, v, v, 1);
 
         loadingImage.SetActive(true);
         cameraMain.backgroundColor = back;
@@ -508,7 +505,6 @@ public class UIController : MonoBehaviour
         {
             hiddenColoredObjs[i].SetActive(hierarchyObjs[i]);
         }
-        hierarchyObjs = null;
     }
 
     private void SetColors()
