@@ -274,7 +274,7 @@ public class PaintGrid : MonoBehaviour
 		try{
 			// A parse or evaluation failure starts no drawing; the next edit or settings change
 			// plots again.
-			Funk();
+			PreparePlot();
 		}catch{
 			return;
 		}
@@ -424,13 +424,13 @@ public class PaintGrid : MonoBehaviour
 		// Unary minus after a bracket becomes subtraction from 0, as done for a leading sign
 		// above.
 		edit = edit.Replace("(-", "(0-");
-    	strAddMultimplicationBefore(ref edit, 's');
-    	strAddMultimplicationBefore(ref edit, 'c');
-    	strAddMultimplicationBefore(ref edit, 't');
-    	strAddMultimplicationBefore(ref edit, 'q');
-    	strAddMultimplicationBefore(ref edit, 'k');
-    	strAddMultimplicationBefore(ref edit, 'a');
-    	strAddMultimplicationBefore(ref edit, '(');
+    	strAddMultiplicationBefore(ref edit, 's');
+    	strAddMultiplicationBefore(ref edit, 'c');
+    	strAddMultiplicationBefore(ref edit, 't');
+    	strAddMultiplicationBefore(ref edit, 'q');
+    	strAddMultiplicationBefore(ref edit, 'k');
+    	strAddMultiplicationBefore(ref edit, 'a');
+    	strAddMultiplicationBefore(ref edit, '(');
     	edit = edit.Replace("s", "1s");
     	edit = edit.Replace("c", "1c");
     	edit = edit.Replace("t", "1t");	
@@ -454,7 +454,7 @@ public class PaintGrid : MonoBehaviour
     	return edit;
     }
 
-    private void strAddMultimplicationBefore(ref string str, char symbol)
+    private void strAddMultiplicationBefore(ref string str, char symbol)
     {
     	for (int i = 1; i < str.Length; i++) 
         {
@@ -473,7 +473,7 @@ public class PaintGrid : MonoBehaviour
         ob.SetActive(!ob.activeSelf);
     }
 
-    void Funk()
+    void PreparePlot()
     {
         // Both extremes start from one shared sample at the centre of the bounds, so min <= max.
         // The line coroutines widen them. An undefined centre starts them from the opposite
