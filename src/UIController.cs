@@ -208,7 +208,7 @@ public class UIController : MonoBehaviour
         }
     }
 
-    private void SaveFormulas(Dictionary<string, FormulaItem> frmls)
+    private void SaveFormulas(Dictionary<string, FormulaItem> formulas)
     {
         File.WriteAllText(Application.persistentDataPath + "/" + SAVEFILE, JsonConvert.SerializeObject(formulas));
     }
@@ -438,10 +438,10 @@ public class UIController : MonoBehaviour
         }
 
         formulaPrefab.SetActive(true);
-        bool[] hierarchyObjs = new bool[hiddenColoredObjs.Length];
+        bool[] wasActive = new bool[hiddenColoredObjs.Length];
         for (int i = 0; i < hiddenColoredObjs.Length; i++)
         {
-            hierarchyObjs[i] = hiddenColoredObjs[i].activeSelf;
+            wasActive[i] = hiddenColoredObjs[i].activeSelf;
             hiddenColoredObjs[i].SetActive(true);
         }
 
@@ -453,19 +453,19 @@ public class UIController : MonoBehaviour
         // (0.2,0.2,0.2) averages 0.2, so it gets white.
         float v = (back.r + back.g + back.b) / 3 > 0.35f ? 0 : 1;
 
-        Color MyColor = new Color(v, v, v, 1);
+        Color foreground = new Color(v, v, v, 1);
 
         loadingImage.SetActive(true);
         cameraMain.backgroundColor = back;
-        matSph.color = MyColor;
+        matSph.color = foreground;
         Image[] images = FindObjectsOfType<Image>();
         for (int i = 0; i < images.Length; i++)
         {
             if (images[i].gameObject.CompareTag("UiColored"))
             {
                 // Images keep their own alpha; only the RGB values change.
-                MyColor.a = images[i].color.a;
-                images[i].color = MyColor;
+                foreground.a = images[i].color.a;
+                images[i].color = foreground;
             }
             else if (images[i].gameObject.CompareTag("UiColoredBack"))
             {
@@ -474,14 +474,14 @@ public class UIController : MonoBehaviour
             }
         }
 
-        MyColor.a = 1;
+        foreground.a = 1;
 
         Text[] texts = FindObjectsOfType<Text>();
         for (int i = 0; i < texts.Length; i++)
         {
             if (texts[i].gameObject.CompareTag("UiColored"))
             {
-                texts[i].color = MyColor;
+                texts[i].color = foreground;
             }
         }
         
@@ -491,7 +491,7 @@ public class UIController : MonoBehaviour
         {
             if (textsMesh[i].gameObject.CompareTag("UiColored"))
             {
-                textsMesh[i].color = MyColor;
+                textsMesh[i].color = foreground;
             }
         }
 
@@ -503,7 +503,7 @@ public class UIController : MonoBehaviour
         formulaPrefab.SetActive(false);
         for (int i = 0; i < hiddenColoredObjs.Length; i++)
         {
-            hiddenColoredObjs[i].SetActive(hierarchyObjs[i]);
+            hiddenColoredObjs[i].SetActive(wasActive[i]);
         }
     }
 
