@@ -95,7 +95,7 @@ public class InputFieldCaret : MonoBehaviour
     /// </summary>
     IEnumerator CaretBlinking()
     {
-        var _ingCaret = _caret.GetComponent<Image>();
+        var imgCaret = _caret.GetComponent<Image>();
         Color cnormal = Color.white;
         Color chide = Color.white; chide.a = 0;
         WaitForSeconds delay = new WaitForSeconds(0.3f);
@@ -103,9 +103,9 @@ public class InputFieldCaret : MonoBehaviour
         while (isCaretBlink)
         {
             yield return delay;
-            _ingCaret.color = cnormal;
+            imgCaret.color = cnormal;
             yield return delay;
-            _ingCaret.color = chide;
+            imgCaret.color = chide;
         }
     }
 }

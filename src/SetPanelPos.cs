@@ -21,13 +21,13 @@ public class SetPanelPos : MonoBehaviour
 
     private IEnumerator MovePanel(float to)
     {
-        Vector2 strartpos = rect.anchoredPosition;
+        Vector2 startPos = rect.anchoredPosition;
         Vector2 pos = rect.anchoredPosition;
         float currentPos = 0f;
 
         while (currentPos < 1f)
         {
-            pos.x = Mathf.Lerp(strartpos.x, to, currentPos);
+            pos.x = Mathf.Lerp(startPos.x, to, currentPos);
             rect.anchoredPosition = pos;
             // Progress grows by twice the frame time, so the slide takes about half a second.
             currentPos += Time.deltaTime * 2f;

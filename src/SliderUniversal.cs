@@ -18,10 +18,10 @@ public class SliderUniversal : MonoBehaviour {
     public Slider maxy;
 
     void Start () {
-        GetComponent<Slider>().onValueChanged.AddListener(OnChangedMin);
+        GetComponent<Slider>().onValueChanged.AddListener(OnChanged);
     }
 
-    void OnChangedMin(float value)
+    void OnChanged(float value)
     {
         minx.value = -value;
         maxx.value = value;
