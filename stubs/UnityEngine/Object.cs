@@ -81,12 +81,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (Object o in Find(type)) return o;
+            foreach (Object o in Find(typeof(T))) return (T)o;
             return null;
         }
 
